@@ -1,0 +1,11 @@
+namespace HeadCounter.Armourer.Base
+{
+    public enum WowRegion
+    {
+        US,
+        EU,
+        KR,
+        TW,
+        CN
+    }
+}

@@ -1,0 +1,8 @@
+namespace HeadCounter.Armourer.Requesters
+{
+    public enum ReqeusterDataType
+    {
+        Item,
+        Character
+    }    
+}

@@ -1,0 +1,6 @@
+using System.Xml.Linq;
+
+namespace ZentaRen.HeadCounter.Services.Exporters
+{
+    public delegate XElement ContentGenerator();
+}

@@ -1,0 +1,33 @@
+using System.IO;
+using System.Linq;
+using ZentaRen.HeadCounter.Data.Common;
+using ZentaRen.HeadCounter.Data.Interfaces;
+using StructureMap;
+
+namespace ZentaRen.HeadCounter.Services.Exporters
+{
+    class LuaExport
+    {
+        private static readonly IUserOptions UserOptions = ObjectFactory.GetInstance<IUserOptions>();
+        private static readonly IGuild Guild            = ObjectFactory.GetInstance<IGuild>();
+
+        public void Export()
+        {
+            var ubsFolder = UserOptions.HeadCounterPath;
+            if (!Directory.Exists(ubsFolder))
+                throw new FileNotFoundException("Cannot find HeadCounter Add On path at "+ubsFolder);
+
+            var raiders = Guild.ActiveRaidersByMain.Select(r => r);
+            StreamWriter writer = new StreamWriter(ubsFolder + @"\hcrData.lua");
+            writer.WriteLine("hcr = {");
+
+            raiders.ForEach((r) =>
+            {
+                writer.WriteLine("    [\"" + r.MainName + "\"] = { Class=\"" + r.Class + "\", Count=\"" + r.ShortPeriodLootCount + "\", Rate=\"" + r.ShortPeriodLootRate.ToString("F2") + "\", Priority=\"" + r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") + "\", Attendance=\"" + (r.ShortPeriodAttendance * 100).ToString("F2") + "\", AllAttendance=\"" + (r.ShortPeriodAllAttendance * 100).ToString("F2") + "\" },");
+            });
+            
+            writer.WriteLine("};");
+            writer.Close();
+        }
+    }
+}

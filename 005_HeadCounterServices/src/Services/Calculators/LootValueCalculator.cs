@@ -1,0 +1,127 @@
+using ZentaRen.HeadCounter.Data.Common;
+using ZentaRen.HeadCounter.Data.Interfaces;
+using ZentaRen.HeadCounter.Data.Models;
+using ZentaRen.Utilities;
+using System.Collections.Generic;
+using System.Linq;
+using StructureMap;
+
+namespace ZentaRen.HeadCounter.Services.Calculators
+{
+    public static class LootValueCalculator
+    {
+        private static readonly IOptions Options = ObjectFactory.GetInstance<IOptions>();
+
+        private static Dictionary<LootSlot, double> SlotWeights = new Dictionary<LootSlot, double>
+                                                                      {                                                            
+                                                                          { LootSlot.Head, 1 },
+                                                                          { LootSlot.Neck, 1 },
+                                                                          { LootSlot.Shoulder, 1 },
+                                                                          { LootSlot.Chest, 2 },
+                                                                          { LootSlot.Waist, 0.75 },
+                                                                          { LootSlot.Wrist, 0.75 },
+                                                                          { LootSlot.Back, 0.75 },
+                                                                          { LootSlot.Hand, 0.75 },
+                                                                          { LootSlot.Feet, 0.75 },                                                                         
+                                                                          { LootSlot.Finger1, 0.5 }, 
+                                                                          { LootSlot.Finger2, 0.5 }, 
+                                                                          { LootSlot.Trinket1, 0.5 }, 
+                                                                          { LootSlot.Trinket2, 0.5 }, 
+                                                                          { LootSlot.Legs, 0.5 }, 
+                                                                          { LootSlot.Ranged, 0.5 },
+                                                                          { LootSlot.MH, 1.5 },
+                                                                          { LootSlot.OH, 1.5 },
+                                                                          { LootSlot.Held, 0.5 },
+                                                                          { LootSlot.Relic, 0.5 },
+                                                                          { LootSlot.Shield, 0.5 }
+                                                                      };
+
+
+        private static Dictionary<LootSlot, double> HunterSlotWeights;
+        private static Dictionary<LootSlot, double> TankSlotWeights;
+        private static Dictionary<LootSlot, double> DualWieldSlotWeights;
+
+
+
+        private static bool ModifedWeightsInitialised()
+        {
+            return HunterSlotWeights != null;
+        }
+
+        private static void InitialiseModifiedWeights()
+        {
+            if (ModifedWeightsInitialised())
+                return;
+            HunterSlotWeights = new Dictionary<LootSlot, double>();
+            SlotWeights.ForEach(kvp => HunterSlotWeights.Add(kvp.Key, kvp.Value));
+            HunterSlotWeights[LootSlot.Chest] = 1;
+            HunterSlotWeights[LootSlot.MH] = 0.5;
+            HunterSlotWeights[LootSlot.OH] = 0.5;
+            HunterSlotWeights[LootSlot.Held] = 1.5;
+
+            TankSlotWeights = new Dictionary<LootSlot, double>();
+            SlotWeights.ForEach(kvp => TankSlotWeights.Add(kvp.Key, kvp.Value));
+            TankSlotWeights[LootSlot.MH] = 0.5;
+            TankSlotWeights[LootSlot.OH] = 0.5;
+            TankSlotWeights[LootSlot.Legs] = 1.5;
+
+            DualWieldSlotWeights = new Dictionary<LootSlot, double>();
+            SlotWeights.ForEach(kvp => DualWieldSlotWeights.Add(kvp.Key, kvp.Value));
+            DualWieldSlotWeights[LootSlot.MH] = 1;
+            DualWieldSlotWeights[LootSlot.OH] = 1;
+        }
+
+
+        public static double LootValue(this LootItem item, Raider raider)
+        {
+            InitialiseModifiedWeights();
+            var weights = GetSlotWeights(raider);          
+            return CalculateLootValue(item, weights);
+        }
+
+        public static string ValueCalculationDetails(this LootItem item, Raider raider)
+        {
+            InitialiseModifiedWeights();
+            var weights = GetSlotWeights(raider);
+            int iLevel = item.iLevel;
+            LootSlot slot = item.Slot;
+            var ov = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
+            if (ov != null)
+            {
+                iLevel = ov.iLevel;
+                slot = ov.Slot;
+            }
+            double itemLevel = iLevel - Options.iLevelBase;
+            double levelValue = itemLevel / Options.iLevelTierDifference;
+            double value = System.Math.Max(weights[slot] * levelValue, 0);
+            return ("iLevel " + levelValue.ToString("F2") + " * " + "Slot " + weights[slot] + " = Value " + value.ToString("F2"));
+        }
+
+        private static double CalculateLootValue(LootItem item, IDictionary<LootSlot, double> weights)
+        {
+            int iLevel = item.iLevel;
+            LootSlot slot = item.Slot;
+            var ov = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
+            if(ov != null)
+            {
+                iLevel = ov.iLevel;
+                slot = ov.Slot;
+            }
+            double itemLevel = iLevel - Options.iLevelBase;
+            double levelValue = itemLevel / Options.iLevelTierDifference;
+            return System.Math.Max(weights[slot] * levelValue, 0);
+        }
+
+        private static Dictionary<LootSlot, double> GetSlotWeights(Raider raider)
+        {
+            if (raider.Class == CharacterClass.Hunter)
+                return HunterSlotWeights;
+            if (raider.Class == CharacterClass.Rogue || raider.IsDualWield)
+                return DualWieldSlotWeights;
+            if (raider.IsShieldTank)
+                return TankSlotWeights;
+            return SlotWeights;
+        }           
+
+    }
+}

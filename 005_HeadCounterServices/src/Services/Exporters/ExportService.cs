@@ -1,0 +1,40 @@
+using System;
+
+namespace ZentaRen.HeadCounter.Services.Exporters
+{
+    public class ExporterService : IExportService
+    {
+        public void Export(ExportType exportType)
+        {
+            if (exportType == ExportType.Html)
+                ExportHtml();
+            if (exportType == ExportType.Lua)
+                ExportLua();
+        }
+
+        void ExportLua()
+        {
+            var export = new LuaExport();
+            export.Export();
+            OnDataProcessed();
+        }
+
+        void ExportHtml()
+        {
+            var export = new HtmlExport();
+            export.Export();
+            OnDataProcessed();
+        }
+
+        public event Action Exported;
+        
+        void OnDataProcessed()
+        {
+            if (Exported != null)
+            {
+                Exported();
+            }
+        }
+
+    }
+}
