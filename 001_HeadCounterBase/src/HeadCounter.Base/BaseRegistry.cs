@@ -6,7 +6,7 @@ namespace ZentaRen.Base
 {
     public class BaseRegistry : Registry
     {
-        private static readonly ILifecycle Singleton = Lifecycles.GetLifecycle(InstanceScope.Singleton);
+        private static readonly ILifecycle Singleton = Lifecycles.Singleton;
     
         public BaseRegistry()
         {

@@ -1,5 +1,6 @@
 using ZentaRen.HeadCounter.Data.Interfaces;
 using ZentaRen.HeadCounter.Data.Models;
+using StructureMap;
 using StructureMap.Configuration.DSL;
 
 namespace ZentaRen.HeadCounter.Data

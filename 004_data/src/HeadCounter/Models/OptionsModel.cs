@@ -32,7 +32,7 @@ namespace ZentaRen.HeadCounter.Data.Models
 			_options = new Options
 				{
 					GuildName = "<Guild>",
-					Region = WowRegion.NA,
+					Region = WowRegion.US,
 					Realm = "<Realm>",
 					ShortPeriodLength = 6,
 					LongPeriodLength = 12,

@@ -21,19 +21,19 @@ namespace ZentaRen.HeadCounter.Services.Calculators
                                                                           { LootSlot.Waist, 0.75 },
                                                                           { LootSlot.Wrist, 0.75 },
                                                                           { LootSlot.Back, 0.75 },
-                                                                          { LootSlot.Hand, 0.75 },
+                                                                          { LootSlot.Hands, 0.75 },
                                                                           { LootSlot.Feet, 0.75 },                                                                         
-                                                                          { LootSlot.Finger1, 0.5 }, 
-                                                                          { LootSlot.Finger2, 0.5 }, 
-                                                                          { LootSlot.Trinket1, 0.5 }, 
-                                                                          { LootSlot.Trinket2, 0.5 }, 
+                                                                          { LootSlot.Finger, 0.5 }, 
+                                                                          { LootSlot.Trinket, 0.5 }, 
                                                                           { LootSlot.Legs, 0.5 }, 
                                                                           { LootSlot.Ranged, 0.5 },
-                                                                          { LootSlot.MH, 1.5 },
-                                                                          { LootSlot.OH, 1.5 },
-                                                                          { LootSlot.Held, 0.5 },
+                                                                          { LootSlot.MainHand, 1.5 },
+                                                                          { LootSlot.OffHand, 1.5 },
+                                                                          { LootSlot.OneHand, 1.5 },
+                                                                          { LootSlot.TwoHand, 3 },
+                                                                          { LootSlot.Thrown, 0.5 },
                                                                           { LootSlot.Relic, 0.5 },
-                                                                          { LootSlot.Shield, 0.5 }
+                                                                          { LootSlot.Other, 0 }
                                                                       };
 
 
@@ -55,20 +55,25 @@ namespace ZentaRen.HeadCounter.Services.Calculators
             HunterSlotWeights = new Dictionary<LootSlot, double>();
             SlotWeights.ForEach(kvp => HunterSlotWeights.Add(kvp.Key, kvp.Value));
             HunterSlotWeights[LootSlot.Chest] = 1;
-            HunterSlotWeights[LootSlot.MH] = 0.5;
-            HunterSlotWeights[LootSlot.OH] = 0.5;
-            HunterSlotWeights[LootSlot.Held] = 1.5;
+            HunterSlotWeights[LootSlot.MainHand] = 0.5;
+            HunterSlotWeights[LootSlot.OffHand] = 0.5;
+            HunterSlotWeights[LootSlot.OneHand] = 0.5;
+            HunterSlotWeights[LootSlot.TwoHand] = 1;
 
             TankSlotWeights = new Dictionary<LootSlot, double>();
             SlotWeights.ForEach(kvp => TankSlotWeights.Add(kvp.Key, kvp.Value));
-            TankSlotWeights[LootSlot.MH] = 0.5;
-            TankSlotWeights[LootSlot.OH] = 0.5;
+            TankSlotWeights[LootSlot.MainHand] = 0.5;
+            TankSlotWeights[LootSlot.OffHand] = 0.5;
+            TankSlotWeights[LootSlot.OneHand] = 0.5;
+            TankSlotWeights[LootSlot.TwoHand] = 1;
             TankSlotWeights[LootSlot.Legs] = 1.5;
 
             DualWieldSlotWeights = new Dictionary<LootSlot, double>();
             SlotWeights.ForEach(kvp => DualWieldSlotWeights.Add(kvp.Key, kvp.Value));
-            DualWieldSlotWeights[LootSlot.MH] = 1;
-            DualWieldSlotWeights[LootSlot.OH] = 1;
+            DualWieldSlotWeights[LootSlot.MainHand] = 1;
+            DualWieldSlotWeights[LootSlot.OffHand] = 1;
+            DualWieldSlotWeights[LootSlot.OneHand] = 1;
+            DualWieldSlotWeights[LootSlot.TwoHand] = 2;
         }
 
 

@@ -104,7 +104,7 @@ namespace ZentaRen.HeadCounter.Services.Forums
             _post += _format.SubHeading("Loot") + Environment.NewLine;
 
             var regularLoot = _raid.Loot.Where(
-                l => l.Outcome == LootOutcome.Received && l.Item != null);
+                l => l.Outcome == LootOutcome.Won && l.Item != null);
             PostLootList(regularLoot);
         }
 
