@@ -49,6 +49,18 @@ namespace HeadCounter.Tests
         }
 
         [Fact]
+        public void UserOptionsLoadFromTheirOwnFile()
+        {
+            File.Delete(Constants.OptionsFileName);
+            new UserOptionsModel { HeadCounterPath = "AddOns/Broker_HeadCounter" }.Save();
+            Assert.Equal("AddOns/Broker_HeadCounter", new UserOptionsModel().HeadCounterPath);
+
+            File.Delete(Constants.UserOptionsFileName);
+            Options.Save();
+            Assert.Equal("C:\\World of Warcraft\\Interface\\AddOns\\Broker_HeadCounter", new UserOptionsModel().HeadCounterPath);
+        }
+
+        [Fact]
         public void BackupZipsEveryXmlFileAndKeepsTheNewest()
         {
             ObjectFactory.GetInstance<IHeadCounterService>().Save();

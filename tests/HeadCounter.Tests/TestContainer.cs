@@ -10,7 +10,9 @@ using StructureMap;
 using Xunit;
 using ZentaRen.Base;
 using ZentaRen.HeadCounter.Data;
+using ZentaRen.HeadCounter.Data.Common;
 using ZentaRen.HeadCounter.Data.Interfaces;
+using ZentaRen.HeadCounter.Data.Models;
 using ZentaRen.HeadCounter.Services;
 using ZentaRen.HeadCounter.Services.Backup;
 using ZentaRen.HeadCounter.Services.Calculators;
@@ -82,6 +84,28 @@ namespace HeadCounter.Tests
             RaidHistory.Raids.ToList().ForEach(RaidHistory.RemoveRaid);
             Guild.Raiders.ToList().ForEach(r => Guild.RemoveRaider(r.Identity));
             LootTable.Items.Clear();
+        }
+
+        protected LootItem AddItem(int id, LootSlot slot, int iLevel)
+        {
+            var item = new LootItem { ID = id, Name = "Item " + id, Slot = slot, iLevel = iLevel, Zone = "Icecrown Citadel", Boss = "Lord Marrowgar" };
+            LootTable.Items.Add(item);
+            return item;
+        }
+
+        protected void AddRaiders(DateTime joined, params string[] names)
+        {
+            foreach (var name in names)
+                Guild.AddRaider(name, CharacterClass.Warrior, CharacterRace.Human, joined);
+        }
+
+        protected Raid AddRaid(DateTime date, bool optional, params string[] attendees)
+        {
+            var raid = new Raid { Date = date, Zone = "Icecrown Citadel", Difficulty = RaidDifficulty.Normal25, Optional = optional };
+            foreach (var name in attendees)
+                raid.AddRaider(name, 180);
+            RaidHistory.AddRaid(raid);
+            return raid;
         }
 
         // Runs the Armory service until its queues are empty: a failed download ends a run and leaves the rest queued.

@@ -21,7 +21,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
 
         public void CreatePage(Page page)
         {
-            XElement tabs = HtmlSnippetHelper.ContentContainer(24, _pages.GenerateTabSection(page.Name));
+            XElement tabs = HtmlSnippetHelper.ContentContainer(24, _pages.GenerateTabSection(page.Filename));
             XElement content = HtmlSnippetHelper.ContentContainer(24, page.Generator());
 
             var injectableContent = new Dictionary<String, String>

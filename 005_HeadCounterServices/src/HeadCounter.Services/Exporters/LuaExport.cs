@@ -18,7 +18,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
                 throw new FileNotFoundException("Cannot find HeadCounter Add On path at "+ubsFolder);
 
             var raiders = Guild.ActiveRaidersByMain.Select(r => r);
-            StreamWriter writer = new StreamWriter(ubsFolder + @"\hcrData.lua");
+            StreamWriter writer = new StreamWriter(Path.Combine(ubsFolder, "hcrData.lua"));
             writer.WriteLine("hcr = {");
 
             raiders.ForEach((r) =>

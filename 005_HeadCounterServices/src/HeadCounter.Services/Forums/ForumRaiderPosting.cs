@@ -25,6 +25,7 @@ namespace ZentaRen.HeadCounter.Services.Forums
 			StartNewPost(raider);
 			PostAttendance(raider);
 			PostLootMetrics(raider);
+			PostLootPriority(raider);
 
 			_post += Environment.NewLine;
 
@@ -36,6 +37,7 @@ namespace ZentaRen.HeadCounter.Services.Forums
 			StartNewPost(raider);
 			PostAttendance(raider);
 			PostLootMetrics(raider);
+			PostLootPriority(raider);
 
 			_post += Environment.NewLine;
 
@@ -135,7 +137,7 @@ namespace ZentaRen.HeadCounter.Services.Forums
 			if (Options.ShowLongPeriodLootPriority)
 				_post += Separator() + format.Bold(" 12wk Priority = " + string.Format("{0}", raider.LongPeriodLootPriority));
 
-			if (Options.ShowShortPeriodLootPriority)
+			if (Options.ShowLifetimeLootPriority)
 				_post += Separator() + format.Bold(" Priority = " + string.Format("{0}", raider.LifetimeLootPriority));
 
 			_post += Environment.NewLine;

@@ -16,7 +16,7 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         public UserOptionsModel()
         {
-            if (File.Exists("xml/options.xml"))
+            if (File.Exists(Constants.UserOptionsFileName))
             {
                 Load();
             }
