@@ -40,17 +40,17 @@ namespace HeadCounter.Tests
     }
 
     // One container for the whole test run, in a scratch working folder laid out as the program's start lays it out;
-    // the Armory stand-in answers every download.
+    // the Armory stand-in answers every download from the Armoury folder beside the tests.
     public abstract class HeadCounterTest
     {
         public static readonly string WorkFolder = Path.Combine(Path.GetTempPath(), "headcounter-tests-" + Guid.NewGuid().ToString("N"));
-        public static readonly string ArmouryFolder = Path.Combine(WorkFolder, "armoury");
+        public static readonly string ArmouryFolder = Path.Combine(AppContext.BaseDirectory, "Armoury");
         public static readonly ArmouryServer Armoury;
 
         static HeadCounterTest()
         {
             var output = AppContext.BaseDirectory;
-            Directory.CreateDirectory(ArmouryFolder);
+            Directory.CreateDirectory(WorkFolder);
             Directory.SetCurrentDirectory(WorkFolder);
             Directory.CreateDirectory(Constants.XmlDirectory);
             Directory.CreateDirectory(Constants.HtmlDirectory);
