@@ -139,9 +139,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 switch (Options.DefaultPeriod)
                 {
-                    case Period.ShortPeriod:
+                    case Period.Short:
                         return _raider.ShortPeriodAttendance;
-                    case Period.LongPeriod:
+                    case Period.Long:
                         return _raider.LongPeriodAttendance;
                     case Period.Lifetime:
                         return _raider.LifetimeAttendance;
@@ -157,9 +157,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 switch (Options.DefaultPeriod)
                 {
-                    case Period.ShortPeriod:
+                    case Period.Short:
                         return _raider.ShortPeriodLootCount;
-                    case Period.LongPeriod:
+                    case Period.Long:
                         return _raider.LongPeriodLootCount;
                     case Period.Lifetime:
                         return _raider.LifetimeLootCount;
@@ -175,9 +175,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 switch (Options.DefaultPeriod)
                 {
-                    case Period.ShortPeriod:
+                    case Period.Short:
                         return _raider.ShortPeriodLootRate;
-                    case Period.LongPeriod:
+                    case Period.Long:
                         return _raider.LongPeriodLootRate;
                     case Period.Lifetime:
                         return _raider.LifetimeLootRate;
@@ -194,9 +194,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 switch (Options.DefaultPeriod)
                 {
-                    case Period.ShortPeriod:
+                    case Period.Short:
                         return _raider.ShortPeriodLootPriority;
-                    case Period.LongPeriod:
+                    case Period.Long:
                         return _raider.LongPeriodLootPriority;
                     case Period.Lifetime:
                         return _raider.LifetimeLootPriority;
@@ -212,9 +212,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 switch (Options.DefaultPeriod)
                 {
-                    case Period.ShortPeriod:
+                    case Period.Short:
                         return _raider.ShortPeriodRelativeLootPriorty;
-                    case Period.LongPeriod:
+                    case Period.Long:
                         return _raider.LongPeriodRelativeLootPriorty;
                     case Period.Lifetime:
                         return _raider.LifetimeRelativeLootPriorty;
@@ -574,7 +574,7 @@ namespace ZentaRen.HeadCounter.ViewModels
             LootSlot slot = newItem.Slot;
             LootItem oldItem = GetEquippedItem(slot);
 
-            if (slot == LootSlot.OffHand || slot == LootSlot.TwoHanded1 || slot == LootSlot.Ranged1)
+            if (slot == LootSlot.OffHand || slot == LootSlot.TwoHand || slot == LootSlot.OneHand)
             {
                 var mainHandOwner = GetEquippedItem(LootSlot.MainHand);
                 if (mainHandOwner != null)
@@ -585,8 +585,8 @@ namespace ZentaRen.HeadCounter.ViewModels
 
             if (slot == LootSlot.MainHand && oldItem == null)
             {
-                oldItem = GetEquippedItem(LootSlot.Ranged1);
-                if (oldItem == null) oldItem = GetEquippedItem(LootSlot.TwoHanded1);
+                oldItem = GetEquippedItem(LootSlot.OneHand);
+                if (oldItem == null) oldItem = GetEquippedItem(LootSlot.TwoHand);
             }
 
             SelectItemInSlot(slot, newItem, oldItem);
@@ -621,7 +621,7 @@ namespace ZentaRen.HeadCounter.ViewModels
                             AutoSelectItem(LootSlot.OffHand);
                             if (GetEquippedItem(LootSlot.OffHand) == null)
                             {
-                                AutoSelectItem(LootSlot.TwoHanded1);
+                                AutoSelectItem(LootSlot.TwoHand);
                             }
                         }
                     }
@@ -656,7 +656,7 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         private void RaisePropertyChangedFromSlot(LootSlot slot)
         {
-            if (slot == LootSlot.Ring || slot == LootSlot.Trinket)
+            if (slot == LootSlot.Finger || slot == LootSlot.Trinket)
             {
                 OnPropertyChanged(slot + "1Item");
                 OnPropertyChanged(slot + "2Item");
@@ -893,27 +893,27 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         public LootItem Finger1Item
         {
-            get { return GetEquippedItem(LootSlot.Ring, true); }
+            get { return GetEquippedItem(LootSlot.Finger, true); }
         }
 
         public IEnumerable<LootItem> Finger1Items
         {
-            get { return GetOwnedItemsInSlot(LootSlot.Ring); }
+            get { return GetOwnedItemsInSlot(LootSlot.Finger); }
         }
 
         public LootItem Finger2Item
         {
-            get { return GetEquippedItem(LootSlot.Ring, false); }
+            get { return GetEquippedItem(LootSlot.Finger, false); }
         }
 
         public IEnumerable<LootItem> Finger2Items
         {
-            get { return GetOwnedItemsInSlot(LootSlot.Ring); }
+            get { return GetOwnedItemsInSlot(LootSlot.Finger); }
         }
 
         public IEnumerable<LootItem> UnequippedFingerItems
         {
-            get { return GetSlotChoices(LootSlot.Ring); }
+            get { return GetSlotChoices(LootSlot.Finger); }
         }
 
         public LootItem Trinket1Item
@@ -995,8 +995,8 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         private IEnumerable<LootItem> GetUnequippedMainHandWeapons()
         {
-            return GetUnequippedThisSlot(LootSlot.Ranged1)
-                .Union(GetUnequippedThisSlot(LootSlot.TwoHanded1))
+            return GetUnequippedThisSlot(LootSlot.OneHand)
+                .Union(GetUnequippedThisSlot(LootSlot.TwoHand))
                 .Union(GetUnequippedThisSlot(LootSlot.MainHand));
         }
 
@@ -1010,10 +1010,10 @@ namespace ZentaRen.HeadCounter.ViewModels
             }
             else
             {
-                mainHand = GetEquippedItem(LootSlot.Ranged1);
+                mainHand = GetEquippedItem(LootSlot.OneHand);
                 if (mainHand == null)
                 {
-                    mainHand = GetEquippedItem(LootSlot.TwoHanded1);
+                    mainHand = GetEquippedItem(LootSlot.TwoHand);
                 }
                 return mainHand;
             }
@@ -1028,7 +1028,7 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         private IEnumerable<LootItem> GetUnequippedOffHandWeapons()
         {
-            return GetUnequippedThisSlot(LootSlot.OffHand).Union(GetUnequippedThisSlot(LootSlot.TwoHanded1));
+            return GetUnequippedThisSlot(LootSlot.OffHand).Union(GetUnequippedThisSlot(LootSlot.TwoHand));
         }
 
         private LootItem GetEquippedOffHandItem()
@@ -1044,7 +1044,7 @@ namespace ZentaRen.HeadCounter.ViewModels
                 var offHand = GetEquippedItem(LootSlot.OffHand);
                 if (offHand == null)
                 {
-                    offHand = GetEquippedItem(LootSlot.TwoHanded1, false);
+                    offHand = GetEquippedItem(LootSlot.TwoHand, false);
                 }
                 return offHand;
             }
@@ -1059,17 +1059,17 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         private IEnumerable<LootItem> GetUnequippedRangedWeapons()
         {
-            return GetUnequippedThisSlot(LootSlot.Ranged2)
-                .Union(GetUnequippedThisSlot(LootSlot.Wands))
+            return GetUnequippedThisSlot(LootSlot.Thrown)
+                .Union(GetUnequippedThisSlot(LootSlot.Relic))
                 .Union(GetUnequippedThisSlot(LootSlot.Ranged));
         }
 
         private LootItem GetEquippedRangedItem()
         {
-            var ranged = GetEquippedItem(LootSlot.Ranged2);
+            var ranged = GetEquippedItem(LootSlot.Thrown);
             if (ranged == null)
             {
-                ranged = GetEquippedItem(LootSlot.Wands);
+                ranged = GetEquippedItem(LootSlot.Relic);
             }
             if (ranged == null)
             {

@@ -14,7 +14,8 @@ namespace ZentaRen.HeadCounter.Data.Common
         Rogue,
         Shaman,
         Warlock,
-        Warrior
+        Warrior,
+        None
     }
 
     public enum CharacterRace
@@ -30,7 +31,8 @@ namespace ZentaRen.HeadCounter.Data.Common
         Undead,
         Tauren,
         [Description( "Blood Elf" )]
-        BloodElf
+        BloodElf,
+        None
     }
 
     public enum ItemSubClass

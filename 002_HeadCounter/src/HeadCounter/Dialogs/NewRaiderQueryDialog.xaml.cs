@@ -30,11 +30,13 @@ namespace ZentaRen.HeadCounter.Dialogs
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
+            Controller.OkCommand.Execute(null);
             Close();
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
+            Controller.CancelCommand.Execute(null);
             Close();
         }
     }

@@ -185,26 +185,27 @@ namespace ZentaRen.HeadCounter.ViewModels
         private CharacterClass ParseClass(string classText)
         {
             if (string.IsNullOrEmpty(classText)) return CharacterClass.None;
-            if (classText == "Death Knight") return CharacterClass.DK;
+            if (classText == "Death Knight") return CharacterClass.Deathknight;
             return (CharacterClass)Enum.Parse(typeof(CharacterClass), classText);
         }
 
         private CharacterRace ParseRace(string raceText)
         {
             if (string.IsNullOrEmpty(raceText)) return CharacterRace.None;
-            return (CharacterRace)Enum.Parse(typeof(CharacterRace), raceText);
+            return (CharacterRace)Enum.Parse(typeof(CharacterRace), raceText.Replace(" ", ""));
         }
 
         private RaidDifficulty ParseDifficulty(string difficultyText)
         {
             if(string.IsNullOrEmpty(difficultyText))
             {
-                return RaidDifficulty.Unspecified;
+                return RaidDifficulty.Normal10;
             }
             
-            if(difficultyText == "10 Player") return RaidDifficulty.TenPlayer;
-            if (difficultyText == "25 Player") return RaidDifficulty.Unspecified;
-            return RaidDifficulty.TwentyFivePlayer;
+            if(difficultyText == "10 Player") return RaidDifficulty.Normal10;
+            if (difficultyText == "25 Player") return RaidDifficulty.Normal25;
+            if (difficultyText == "10 Player (Heroic)") return RaidDifficulty.Heroic10;
+            return RaidDifficulty.Heroic25;
         }
 
         protected override void UnsubscribeEvents()

@@ -169,11 +169,11 @@ namespace ZentaRen.HeadCounter.ViewModels
         private void LoadLoot()
         {
             _loot = new ObservableCollection<RaidLootViewModel>();
-            Model.Loot.Where(l => l.Outcome == LootOutcome.Primary).ForEach(lootItem => AddLoot(_loot, lootItem));
+            Model.Loot.Where(l => l.Outcome == LootOutcome.Won).ForEach(lootItem => AddLoot(_loot, lootItem));
             LootView = new ListCollectionView(_loot);
 
             _unassignedLoot = new ObservableCollection<RaidLootViewModel>();
-            Model.Loot.Where(l => l.Outcome != LootOutcome.Primary).ForEach(lootItem => AddLoot(_unassignedLoot, lootItem));
+            Model.Loot.Where(l => l.Outcome != LootOutcome.Won).ForEach(lootItem => AddLoot(_unassignedLoot, lootItem));
             UnassignedLootView = new ListCollectionView(_unassignedLoot);
         }
 
@@ -216,11 +216,11 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             var raidLoot = (RaidLoot) sender;
 
-            var oldListviewSelection = e.OriginalOutcome == LootOutcome.Primary ? _loot : _unassignedLoot;
-            var newListviewSelection = e.OriginalOutcome == LootOutcome.Primary ? _unassignedLoot : _loot;
+            var oldListviewSelection = e.OriginalOutcome == LootOutcome.Won ? _loot : _unassignedLoot;
+            var newListviewSelection = e.OriginalOutcome == LootOutcome.Won ? _unassignedLoot : _loot;
 
 			var toMove = oldListviewSelection
-				.Where(l => l.Model.Time == raidLoot.Time && l.ID == l.ID)
+				.Where(l => l.Model.Time == raidLoot.Time && l.ID == raidLoot.ID)
 				.FirstOrDefault();
 
             oldListviewSelection.Remove(toMove);
@@ -266,9 +266,9 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 var primary = _loot.Count;
                 var unassigned = _unassignedLoot.Count;
-                var banked = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Disenchant);
+                var banked = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Disenchanted);
                 var offspec = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Offspec);
-                var other = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.None);
+                var other = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Banked);
 
                 string message = string.Format("Total = {0}, Won = {1}, D/E = {2}", primary + unassigned, primary, banked);
                 if (offspec > 0) message += string.Format(", Offspec={0}", offspec);

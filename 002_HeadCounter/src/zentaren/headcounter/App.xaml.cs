@@ -36,6 +36,8 @@ namespace ZentaRen.HeadCounter
         {
             if (!Directory.Exists(@"xml/"))
                 Directory.CreateDirectory(@"xml/");
+            if (!Directory.Exists(Constants.HtmlDirectory))
+                Directory.CreateDirectory(Constants.HtmlDirectory);
         }
 
 

@@ -78,7 +78,7 @@ namespace ZentaRen.HeadCounter.Services
             foreach (var loot in lootToAdd)
             {
                 var outcome = ParseOutcome(loot.LooterName);
-                if(outcome != Data.Models.LootOutcome.Keep)
+                if(outcome != Data.Models.LootOutcome.Won)
                     loot.LooterName = null;
 
                 raid.AddLoot(loot.Id, loot.Time, loot.Name, loot.Boss, loot.LooterName, outcome);
@@ -125,13 +125,13 @@ namespace ZentaRen.HeadCounter.Services
         private Data.Models.LootOutcome ParseOutcome(string outcomeText)
         {
             if (outcomeText == "Bank")
-                return Data.Models.LootOutcome.Bank;
+                return Data.Models.LootOutcome.Banked;
             else if (outcomeText == "Disenchanted")
                 return Data.Models.LootOutcome.Disenchanted;
             else if (outcomeText == "Offspec")
                 return Data.Models.LootOutcome.Offspec;
             else
-                return Data.Models.LootOutcome.Keep;
+                return Data.Models.LootOutcome.Won;
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace ZentaRen.HeadCounter.Common
+{
+    public static class DragDropManager
+    {
+        public static object DraggedData { get; set; }
+    }
+}
