@@ -34,7 +34,6 @@ namespace HeadCounter.Tests
             _server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 "-m pyftpdlib -i 127.0.0.1 -p " + port + " -u raidleader -P secret -d " + _serverFolder + " -w")
                 { RedirectStandardError = true });
-            _server.ErrorDataReceived += (s, e) => { };
             _server.BeginErrorReadLine();
             WaitForPort(port);
 
