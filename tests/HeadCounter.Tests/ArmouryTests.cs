@@ -15,12 +15,13 @@ namespace HeadCounter.Tests
     // Downloads from the Armory stand-in (stubs/ArmouryServer), reached as the web proxy.
     public class ArmouryTests : HeadCounterTest, IDisposable
     {
-        private readonly IArmouryService _armoury = ObjectFactory.GetInstance<IArmouryService>();
+        private readonly IArmouryService _armoury;
         private readonly ManualResetEventSlim _completed = new ManualResetEventSlim();
         private readonly List<string> _progress = new List<string>();
 
         public ArmouryTests()
         {
+            _armoury = ObjectFactory.GetInstance<IArmouryService>();
             Options.Realm = "Silvermoon";
             _armoury.ArmouryServiceCompleted += ArmouryCompleted;
             _armoury.ArmouryServiceProgressChanged += ArmouryProgressChanged;
