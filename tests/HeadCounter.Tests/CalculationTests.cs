@@ -44,6 +44,22 @@ namespace HeadCounter.Tests
         }
 
         [Fact]
+        public void AFirstRaidWithNoItemWonProcessesWithNoMedianPriority()
+        {
+            AddItem(50040, LootSlot.Chest, 264);
+            AddRaiders(Week0, "Aldor", "Brom");
+            var raid = AddRaid(Week0, false, "Aldor", "Brom");
+            raid.AddLoot(50040, raid.Date, "Item 50040", "Lord Marrowgar", null, LootOutcome.Disenchanted);
+
+            ObjectFactory.GetInstance<ICalculationService>().Process();
+
+            Assert.Null(Guild.ShortPeriodLootPriorityMean);
+            Assert.Null(Guild.LifetimeLootPriorityMean);
+            Assert.Equal(1, Guild.FindRaider("Aldor").LifetimeAttendance);
+            Assert.Equal(0, Guild.FindRaider("Brom").LifetimeLootCount);
+        }
+
+        [Fact]
         public void LootValueWeighsSlotAndLevelAndPriorityDividesByEffectiveAttendance()
         {
             AddItem(50030, LootSlot.Head, 245);

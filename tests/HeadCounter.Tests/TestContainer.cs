@@ -31,7 +31,7 @@ namespace HeadCounter.Tests
         {
             For(typeof(ILog<>)).Singleton().Use(typeof(Log4NetLog<>));
             For<IArmouryService>().Singleton().Use<ArmouryService>();
-            For<ICalculationService>().Use<CalculationService>();
+            For<ICalculationService>().Singleton().Use<CalculationService>();
             For<IBackupService>().Use<BackupService>();
             For<IExportService>().Use<ExporterService>();
             For<IForumFormatter>().Use<phpBBFormatter>();

@@ -685,6 +685,16 @@ namespace ZentaRen.HeadCounter.ViewModels
             }
         }
 
+        private void ResetOwnedGear()
+        {
+            if (_ownedGear != null)
+            {
+                _ownedGear.ForEach(g => g.PropertyChanged -= GearPropertyChanged);
+            }
+            _ownedGear = null;
+            OnPropertyChanged("");
+        }
+
         public IEnumerable<GearViewModel> UnequippedGear
         {
             get
@@ -1203,7 +1213,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             if (e.Name == Model.MainName)
             {
-                OnPropertyChanged("Gear");
+                ResetOwnedGear();
             }
         }
 
@@ -1211,7 +1221,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             if (Model.HasGear(e.Id))
             {
-                OnPropertyChanged("Gear");
+                ResetOwnedGear();
                 LootItem newItem = LootTable[e.Id];
                 if (newItem != null)
                 {

@@ -23,7 +23,7 @@ namespace ZentaRen.HeadCounter
             
             For<IArmouryService>().Singleton().Use<ArmouryService>();
 
-            For<ICalculationService>().Use<CalculationService>();
+            For<ICalculationService>().Singleton().Use<CalculationService>();
             For<IBackupService>().Use<BackupService>();
 
             For<IExportService>().Use<ExporterService>();

@@ -106,13 +106,13 @@ namespace ZentaRen.HeadCounter.Services.Calculators
             LifetimeLootPriorityMean = LifetimeLootPriorityMean/_lifetimeLooterCount;
 
             var shortArray = Guild.ActiveRaiders.Where(r => r.ShortPeriodLootPriority.HasValue).Select(r => r.ShortPeriodLootPriority).OrderBy(r => r.Value).ToArray();
-            ShortPeriodLootPriorityMean = shortArray[shortArray.Count()/2];
+            ShortPeriodLootPriorityMean = shortArray.ElementAtOrDefault(shortArray.Count()/2);
 
             var longArray = Guild.ActiveRaiders.Where(r => r.LongPeriodLootPriority.HasValue).Select(r => r.LongPeriodLootPriority).OrderBy(r => r.Value).ToArray();
-            LongPeriodLootPriorityMean = longArray[longArray.Count()/2];
+            LongPeriodLootPriorityMean = longArray.ElementAtOrDefault(longArray.Count()/2);
 
             var lifetimeArray = Guild.ActiveRaiders.Where(r => r.LifetimeLootPriority.HasValue).Select(r => r.LifetimeLootPriority).OrderBy(r => r.Value).ToArray();
-            LifetimeLootPriorityMean = lifetimeArray[lifetimeArray.Count()/2];
+            LifetimeLootPriorityMean = lifetimeArray.ElementAtOrDefault(lifetimeArray.Count()/2);
         }
 
         private void CalculateShortLootMetric(Raider raider)
