@@ -101,5 +101,18 @@ namespace HeadCounter.Tests
             Assert.True(string.IsNullOrEmpty(helm.Winner));
             Assert.True(string.IsNullOrEmpty(helm.WinnerIdentity));
         }
+
+        [Fact]
+        public void ChangingTheWinnerOfAReloadedRaidMovesTheItem()
+        {
+            ImportFirstRaid();
+            ObjectFactory.GetInstance<IHeadCounterService>().Save();
+            var helm = new RaidHistoryModel().Raids.Single().Loot.Single(l => l.ID == 50010);
+
+            helm.SetWinner("Brom");
+
+            Assert.False(Guild.FindRaider("Aldor").HasGear(50010));
+            Assert.True(Guild.FindRaider("Brom").HasGear(50010));
+        }
     }
 }

@@ -101,6 +101,11 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             Model.AttendanceChanged -= AttendanceChanged;
 
+            UnsubscribeLootEvents();
+        }
+
+        private void UnsubscribeLootEvents()
+        {
             _loot.ForEach(l =>
                               {
                                   l.Model.WinnerChanged -= RaidLootWinnerChanged;
@@ -217,14 +222,17 @@ namespace ZentaRen.HeadCounter.ViewModels
             var raidLoot = (RaidLoot) sender;
 
             var oldListviewSelection = e.OriginalOutcome == LootOutcome.Won ? _loot : _unassignedLoot;
-            var newListviewSelection = e.OriginalOutcome == LootOutcome.Won ? _unassignedLoot : _loot;
+            var newListviewSelection = e.ChangedOutcome == LootOutcome.Won ? _loot : _unassignedLoot;
 
 			var toMove = oldListviewSelection
 				.Where(l => l.Model.Time == raidLoot.Time && l.ID == raidLoot.ID)
 				.FirstOrDefault();
 
-            oldListviewSelection.Remove(toMove);
-            newListviewSelection.Add(toMove);
+            if (oldListviewSelection != newListviewSelection)
+            {
+                oldListviewSelection.Remove(toMove);
+                newListviewSelection.Add(toMove);
+            }
 
             OnPropertyChanged("LootView");
             OnPropertyChanged("UnassignedLootSummary");
@@ -284,8 +292,13 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             LoadNonRaiders();
             LoadRaiders();
+            UnsubscribeLootEvents();
+            LoadLoot();
             OnPropertyChanged("RaidMembersView");
             OnPropertyChanged("NonRaidersView");
+            OnPropertyChanged("LootView");
+            OnPropertyChanged("UnassignedLootView");
+            OnPropertyChanged("UnassignedLootSummary");
         }
     }
 }

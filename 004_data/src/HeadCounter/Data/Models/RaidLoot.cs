@@ -103,9 +103,9 @@ namespace ZentaRen.HeadCounter.Data.Models
 
                     if (raider != null)
                     {
-                        if (_item != null)
+                        if (Item != null)
                         {
-                            raider.AddGear(_item.ID, true);
+                            raider.AddGear(Item.ID, true);
                         }
 
                         WinnerIdentity = raider.Identity;
@@ -120,9 +120,9 @@ namespace ZentaRen.HeadCounter.Data.Models
                 {
                     var raider = Guild.FindRaider(originalWinner);
 
-                    if (raider != null && _item != null)
+                    if (raider != null && Item != null)
                     {
-                        raider.RemoveGear(_item.ID);
+                        raider.RemoveGear(Item.ID);
                     }
                 }
 
