@@ -43,11 +43,8 @@ namespace ZentaRen.HeadCounter.Views
 
         private void HeadCounterViewClosing(object sender, CancelEventArgs e)
         {
-            var service = ObjectFactory.GetInstance<IHeadCounterService>();
-            if (service.IsDirty)
-            {
-                service.Save();
-            }
+            // Most edits leave the models clean, so save as File > Exit does.
+            ObjectFactory.GetInstance<IHeadCounterService>().Save();
             _contentContainer.ContentActivated -= ContentActivated;
             _contentContainer.ContentDeactivated -= ContentDeactivated;
         }
