@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -51,6 +52,23 @@ namespace HeadCounter.Tests
             Assert.Equal(new[] { 50401, 50403, 50402 }, raid.Loot.Select(l => l.Id));
             Assert.Equal(new[] { "Aldor", "Bank", "Morrigan" }, raid.Loot.Select(l => l.LooterName));
             Assert.True(raid.Loot.All(l => l.IsKnown));
+        }
+
+        [Fact]
+        public void AnItemMissingFromTheLootTableIsDownloadedAndShownAsKnown()
+        {
+            var changed = new List<string>();
+            var loot = new HeadCountLootViewModel();
+            loot.PropertyChanged += (s, e) => { lock (changed) changed.Add(e.PropertyName); };
+
+            loot.Id = 50402;
+            WaitForArmoury();
+
+            Assert.True(loot.IsKnown);
+            Assert.Equal("Icecrown Citadel", loot.Zone);
+            Assert.Contains("IsKnown", changed);
+            Assert.Contains("Zone", changed);
+            Assert.Contains("LootUri", changed);
         }
 
         [Fact]

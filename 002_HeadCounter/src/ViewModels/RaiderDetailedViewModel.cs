@@ -269,6 +269,7 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 _raider.LifetimeAttendance = value;
                 OnPropertyChanged("LifetimeAttendance");
+                OnPropertyChanged("Attendance");
             }
         }
         public double LifetimeAllAttendance
@@ -640,7 +641,7 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         private void AutoSelectItem(LootSlot slot)
         {
-            IEnumerable<GearViewModel> equippable = OwnedGear.Where(g => g.Loot.Slot == slot);
+            IEnumerable<GearViewModel> equippable = OwnedGear.Where(g => g.Loot.Slot == slot && !g.Offspec);
             if (equippable.Count() == 0) return;
 
             int maxLevel = equippable.Max(g => g.Loot.iLevel);
@@ -1192,6 +1193,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             e.Raid.AttendanceChanged -= AttendanceChanged;
             ResetRaidingHistory();
+            ResetRecentRaids();
             ResetLastRaidDate();
             OnPropertyChanged("");
         }
@@ -1200,6 +1202,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             e.Raid.AttendanceChanged += AttendanceChanged;
             ResetRaidingHistory();
+            ResetRecentRaids();
             ResetLastRaidDate();
             OnPropertyChanged("");
         }
@@ -1234,6 +1237,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         private void AttendanceChanged(Raid raid)
         {
             ResetRaidingHistory();
+            ResetRecentRaids();
         }
     }
 }

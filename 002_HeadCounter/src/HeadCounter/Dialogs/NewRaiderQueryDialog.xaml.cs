@@ -31,7 +31,7 @@ namespace ZentaRen.HeadCounter.Dialogs
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
             Controller.OkCommand.Execute(null);
-            Close();
+            DialogResult = true;
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

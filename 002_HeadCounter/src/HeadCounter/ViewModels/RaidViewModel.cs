@@ -65,7 +65,7 @@ namespace ZentaRen.HeadCounter.ViewModels
 					{
 						LootView.Filter = item => ((RaidLootViewModel) item).Model.WinnerIdentity == _selectedRaider;
 					}
-                    OnPropertyChanged("SelectedRaiderIdentity");
+                    OnPropertyChanged("SelectedRaider");
                 }
             }
         }

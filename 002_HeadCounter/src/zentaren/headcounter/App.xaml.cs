@@ -83,7 +83,7 @@ namespace ZentaRen.HeadCounter
             }
             finally
             {
-                Shutdown(1);
+                Dispatcher.Invoke(() => Shutdown(1));
             }
         }
 

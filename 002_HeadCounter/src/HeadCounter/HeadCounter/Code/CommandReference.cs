@@ -46,12 +46,20 @@ namespace ZentaRen.HeadCounter.Commands
 
             if (oldCommand != null)
             {
-                oldCommand.CanExecuteChanged -= commandReference.CanExecuteChanged;
+                oldCommand.CanExecuteChanged -= commandReference.CommandCanExecuteChanged;
             }
 
             if (newCommand != null)
             {
-                newCommand.CanExecuteChanged += commandReference.CanExecuteChanged;
+                newCommand.CanExecuteChanged += commandReference.CommandCanExecuteChanged;
+            }
+        }
+
+        private void CommandCanExecuteChanged(object sender, EventArgs e)
+        {
+            if (CanExecuteChanged != null)
+            {
+                CanExecuteChanged(this, e);
             }
         }
 

@@ -107,9 +107,9 @@ namespace ZentaRen.HeadCounter.Services
                 if(!firstDeposit)
                 {
                     NewRaiderQueryDialog dialog = new NewRaiderQueryDialog(newRaider.Name, newRaider.Class, newRaider.Race, _headCountRaid.RaidDate);
-                    dialog.ShowDialog();
+                    bool? chosen = dialog.ShowDialog();
 
-                    if(dialog.Controller.IgnoreRaider)
+                    if(chosen != true || dialog.Controller.IgnoreRaider)
                     {
                         newRaider.Ignore = true;
                     }

@@ -135,7 +135,9 @@ namespace ZentaRen.HeadCounter.ViewModels
                 _item = _lootTable[_id];
                 _lootTable.ItemDownloaded -= new EventHandler<ItemDownloadedEventArgs>(LootTableItemDownloaded);
                 Downloading = false;
-
+                OnPropertyChanged("IsKnown");
+                OnPropertyChanged("Zone");
+                OnPropertyChanged("LootUri");
             }
         }
     }

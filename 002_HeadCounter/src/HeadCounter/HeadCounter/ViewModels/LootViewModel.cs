@@ -70,8 +70,9 @@ namespace ZentaRen.HeadCounter.ViewModels
                 var lootTableUpdatedDelegate = new Action(this.LoadLootTable);
                 if (LootTableUpdated != null)
                 {
-                    _dispatcher.BeginInvoke(DispatcherPriority.Normal, lootTableUpdatedDelegate);
+                    lootTableUpdatedDelegate += LootTableUpdated;
                 }
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, lootTableUpdatedDelegate);
             }
         }
 

@@ -13,7 +13,7 @@ namespace ZentaRen.HeadCounter.Views
         private void LootViewInitialized(object sender, EventArgs e)
         {
             ViewModel = new LootViewModel();
-            // LootViewModel reloads its table after a download only while something listens here.
+            // LootViewModel raises this after it reloads its table when the downloads end.
             ViewModel.LootTableUpdated += LootTableUpdated;
         }
 
