@@ -18,6 +18,7 @@ namespace HeadCounter.Tests
         private readonly IArmouryService _armoury;
         private readonly ManualResetEventSlim _completed = new ManualResetEventSlim();
         private readonly List<string> _progress = new List<string>();
+        private object _result;
 
         public ArmouryTests()
         {
@@ -35,6 +36,7 @@ namespace HeadCounter.Tests
 
         private void ArmouryCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            _result = e.Result;
             _completed.Set();
         }
 
@@ -113,7 +115,18 @@ namespace HeadCounter.Tests
             for (var i = 0; i < 50 && !_progress.Contains("Error downloading"); i++)
                 Thread.Sleep(50);
             Assert.Contains("Error downloading", _progress);
+            Assert.Equal(1, _result);
             Assert.Empty(Guild.FindRaider("Nobody").GearItems);
+        }
+
+        [Fact]
+        public void AnEmptyAnswerIsTriedAFewTimesThenReported()
+        {
+            LootTable.DownloadItemAsynch(40002, false);
+            WaitForCompletion();
+
+            Assert.Equal(1, _result);
+            Assert.False(LootTable.HasItem(40002));
         }
     }
 }

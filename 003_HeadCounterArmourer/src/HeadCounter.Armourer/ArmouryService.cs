@@ -115,8 +115,11 @@ namespace HeadCounter.Armourer
                         }
                     });
             }
-            ReportProgress(100, "Downloading completed");
-            e.Result = 0;
+            if (e.Result == null)
+            {
+                ReportProgress(100, "Downloading completed");
+                e.Result = 0;
+            }
         }
 
         private void RaiseItemDownloadEvent(System.Xml.Linq.XElement xml)

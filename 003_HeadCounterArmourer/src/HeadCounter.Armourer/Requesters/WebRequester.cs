@@ -63,7 +63,9 @@ namespace HeadCounter.Armourer.Requesters
 	                    }
 	                }
 	            }
+	            goonboy = false;
 			}
+            webclient.Dispose();
             return data;
         }
 
@@ -71,8 +73,10 @@ namespace HeadCounter.Armourer.Requesters
         {
             try
             {
-                var client = CreateWebClient();
-                client.DownloadFile(address, fileName);
+                using (var client = CreateWebClient())
+                {
+                    client.DownloadFile(address, fileName);
+                }
             }
             catch (WebException)
             {
