@@ -76,7 +76,7 @@ namespace HeadCounter.Tests
 
             var trinket = LootTable[50402];
             Assert.Equal(LootSlot.Trinket, trinket.Slot);
-            Assert.Equal("Use: Your melee attacks have a chance to grant the strength of the Vrykul.", trinket.Bonuses[1]);
+            Assert.Equal("Equip: Your melee attacks have a chance to grant the strength of the Vrykul.", trinket.Bonuses[1]);
             Assert.Equal("Deathbringer Saurfang", trinket.Boss);
 
             var axe = LootTable[50403];

@@ -33,6 +33,11 @@ namespace HeadCounter.Tests
             AssertAttendance("Missed", 1, 1, 2 / 3d);
             AssertAttendance("Late", 1, 0.5, 1);
             AssertAttendance("Credited", 1, 0.5, 2 / 3d);
+
+            // A raider removed from the guild stays in the raids they attended.
+            Guild.RemoveRaider("Late");
+            ObjectFactory.GetInstance<ICalculationService>().Process();
+            AssertAttendance("Missed", 1, 1, 2 / 3d);
         }
 
         private void AssertAttendance(string name, double shortPeriod, double shortPeriodAll, double lifetime)
@@ -90,9 +95,10 @@ namespace HeadCounter.Tests
             Assert.Equal(2, warrior.ShortPeriodLootCount);
             Assert.Equal(19 / 13d + 3 * 51 / 13d, warrior.ShortPeriodLootValue, 6);
             Assert.Equal(0.5, warrior.ShortPeriodAttendance);
-            Assert.Equal(0.9, warrior.ShortPeriodEffectiveAttendance);
-            Assert.Equal(warrior.ShortPeriodLootValue / 0.9, warrior.ShortPeriodLootPriority.Value, 6);
-            Assert.Equal(38 / 13d, hunter.ShortPeriodLootPriority.Value, 6);
+            // Effective attendance is capped at MaxEffectiveAttendancePercent (90).
+            Assert.Equal(0.5, warrior.ShortPeriodEffectiveAttendance);
+            Assert.Equal(warrior.ShortPeriodLootValue / 0.5, warrior.ShortPeriodLootPriority.Value, 6);
+            Assert.Equal(38 / 13d / 0.9, hunter.ShortPeriodLootPriority.Value, 6);
             Assert.Null(Guild.FindRaider("Nothing").ShortPeriodLootPriority);
         }
     }

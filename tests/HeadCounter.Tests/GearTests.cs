@@ -66,6 +66,11 @@ namespace HeadCounter.Tests
             _raider.RemoveGear(32);
             Assert.Equal(new[] { 23, 31 }, Equipped());
             Assert.False(_raider.HasGear(32));
+
+            // Gear the raider already owns, added again, is equipped in the slot's place.
+            _raider.AddGear(32, true);
+            _raider.AddGear(31, true);
+            Assert.Equal(new[] { 23, 31 }, Equipped());
         }
     }
 }

@@ -134,15 +134,18 @@ namespace ZentaRen.HeadCounter.Data.Models
 
 		public void ProcessLootOverrides()
 		{
-			Items.ForEach( item =>
-							{
-								LootOverride lootOverride = _options.Overrides.FirstOrDefault( o => o.id == item.ID );
-								if ( lootOverride != null )
+			lock ( _sync )
+			{
+				Items.ForEach( item =>
 								{
-									item.Slot = lootOverride.Slot;
-									item.iLevel = lootOverride.iLevel;
-								}
-							} );
+									LootOverride lootOverride = _options.Overrides.FirstOrDefault( o => o.id == item.ID );
+									if ( lootOverride != null )
+									{
+										item.Slot = lootOverride.Slot;
+										item.iLevel = lootOverride.iLevel;
+									}
+								} );
+			}
 		}
 
 		#endregion

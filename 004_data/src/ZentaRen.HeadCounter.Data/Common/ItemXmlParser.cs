@@ -99,6 +99,9 @@ namespace ZentaRen.HeadCounter.Data.Parsers
 
         private void ParseDamageData(XElement damageData)
         {
+            if (damageData == null)
+                return;
+
             var damage = damageData.Element("damage");
             if (damage == null)
                 return;
@@ -134,7 +137,7 @@ namespace ZentaRen.HeadCounter.Data.Parsers
                                            description = "Use: ";
                                            break;
                                        case 1:
-                                           description = "Use: ";
+                                           description = "Equip: ";
                                            break;
                                        case 2:
                                            description = "Chance on hit: ";

@@ -107,7 +107,7 @@ namespace ZentaRen.HeadCounter.Data.Models
                 return true;
             }
 
-            var raider = Raiders.FirstOrDefault(r => r.HasCharacter(raiderName));
+            var raider = Raiders.FirstOrDefault(r => r != null && r.HasCharacter(raiderName));
 
             return raider != null;
         }

@@ -196,7 +196,8 @@ namespace ZentaRen.HeadCounter.Data.Models
                 {
                     lock (_sync)
                     {
-                        _gearItems = new List<GearItem>();
+                        if (_gearItems == null)
+                            _gearItems = new List<GearItem>();
                     }
                 }
                 return _gearItems;
@@ -264,6 +265,7 @@ namespace ZentaRen.HeadCounter.Data.Models
                 }
                 else
                 {
+                    gi = _gearItems.First(g => g.ID == id);
                     if (gi.Equipped) return;
                 }
 
@@ -436,17 +438,17 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         public double ShortPeriodEffectiveAttendance
         {
-            get { return Math.Max(ShortPeriodAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
+            get { return Math.Min(ShortPeriodAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
         }
 
         public double LongPeriodEffectiveAttendance
         {
-            get { return Math.Max(LongPeriodAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
+            get { return Math.Min(LongPeriodAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
         }
 
         public double LifetimeEffectiveAttendance
         {
-            get { return Math.Max(LifetimeAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
+            get { return Math.Min(LifetimeAttendance, Options.MaxEffectiveAttendancePercent / 100d); }
         }
 
         public double StdDevsFromLootRateMean { get; set; }
