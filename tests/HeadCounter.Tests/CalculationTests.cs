@@ -33,6 +33,8 @@ namespace HeadCounter.Tests
             AssertAttendance("Missed", 1, 1, 2 / 3d);
             AssertAttendance("Late", 1, 0.5, 1);
             AssertAttendance("Credited", 1, 0.5, 2 / 3d);
+            // Credited attended no raid of the short period: a loot rate of 0, not a NaN in the guild's mean.
+            Assert.Equal(0.125, Guild.ShortPeriodLootRateMean, 6);
 
             // A raider removed from the guild stays in the raids they attended.
             Guild.RemoveRaider("Late");

@@ -45,7 +45,10 @@ namespace ZentaRen.HeadCounter.Services.Backup
 
             foreach (var file in archiveFiles)
             {
-                archives.Add(file.CreationTimeUtc, file.FullName);
+                var created = file.CreationTimeUtc;
+                while (archives.ContainsKey(created))
+                    created = created.AddTicks(1);
+                archives.Add(created, file.FullName);
             }
 
             return archives;

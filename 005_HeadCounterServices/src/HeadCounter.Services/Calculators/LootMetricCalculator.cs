@@ -204,8 +204,8 @@ namespace ZentaRen.HeadCounter.Services.Calculators
             double weightedValue = 0;
             items.ForEach(i => weightedValue += LootValueCalculator.LootValue(i, raider));
             lootMetric.LootValue = weightedValue;
-            lootMetric.LootRate = (double)items.Count()/adjustedAttendedRaids;
-            lootMetric.WeightedLootRate = weightedValue/adjustedAttendedRaids;
+            lootMetric.LootRate = adjustedAttendedRaids == 0 ? 0 : (double)items.Count()/adjustedAttendedRaids;
+            lootMetric.WeightedLootRate = adjustedAttendedRaids == 0 ? 0 : weightedValue/adjustedAttendedRaids;
 
             return lootMetric;
         }

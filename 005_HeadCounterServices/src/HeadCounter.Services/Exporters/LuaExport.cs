@@ -18,16 +18,18 @@ namespace ZentaRen.HeadCounter.Services.Exporters
                 throw new FileNotFoundException("Cannot find HeadCounter Add On path at "+ubsFolder);
 
             var raiders = Guild.ActiveRaidersByMain.Select(r => r);
-            StreamWriter writer = new StreamWriter(Path.Combine(ubsFolder, "hcrData.lua"));
-            writer.WriteLine("hcr = {");
-
-            raiders.ForEach((r) =>
+            using (StreamWriter writer = new StreamWriter(Path.Combine(ubsFolder, "hcrData.lua")))
             {
-                writer.WriteLine("    [\"" + r.MainName + "\"] = { Class=\"" + r.Class + "\", Count=\"" + r.ShortPeriodLootCount + "\", Rate=\"" + r.ShortPeriodLootRate.ToString("F2") + "\", Priority=\"" + r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") + "\", Attendance=\"" + (r.ShortPeriodAttendance * 100).ToString("F2") + "\", AllAttendance=\"" + (r.ShortPeriodAllAttendance * 100).ToString("F2") + "\" },");
-            });
+                writer.WriteLine("hcr = {");
+
+                raiders.ForEach((r) =>
+                {
+                    writer.WriteLine("    [\"" + r.MainName + "\"] = { Class=\"" + r.Class + "\", Count=\"" + r.ShortPeriodLootCount + "\", Rate=\"" + r.ShortPeriodLootRate.ToString("F2") + "\", Priority=\"" + r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") + "\", Attendance=\"" + (r.ShortPeriodAttendance * 100).ToString("F2") + "\", AllAttendance=\"" + (r.ShortPeriodAllAttendance * 100).ToString("F2") + "\" },");
+                });
             
-            writer.WriteLine("};");
-            writer.Close();
+                writer.WriteLine("};");
+                writer.Close();
+            }
         }
     }
 }

@@ -230,7 +230,7 @@ namespace ZentaRen.HeadCounter.Services.Forums
 			var separator = "";
 			if (_commaCount >= 6)
 			{
-				_commaCount = 0;
+				_commaCount = 1;
 				separator = Environment.NewLine;
 			}
 			else
