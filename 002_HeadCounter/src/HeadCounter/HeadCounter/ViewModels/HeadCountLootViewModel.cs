@@ -138,6 +138,7 @@ namespace ZentaRen.HeadCounter.ViewModels
                 OnPropertyChanged("IsKnown");
                 OnPropertyChanged("Zone");
                 OnPropertyChanged("LootUri");
+
             }
         }
     }
