@@ -16,10 +16,10 @@ namespace HeadCounter.Armourer
         }
         #region private fields
 
-        private readonly Dictionary<ReqeusterDataType, WebRequester> _requesters = new Dictionary<ReqeusterDataType, WebRequester>
+        private readonly Dictionary<RequesterDataType, WebRequester> _requesters = new Dictionary<RequesterDataType, WebRequester>
                                                                                        {
-                                                                                           { ReqeusterDataType.Item, new Itemiser() },
-                                                                                           { ReqeusterDataType.Character, new Census() }
+                                                                                           { RequesterDataType.Item, new Itemiser() },
+                                                                                           { RequesterDataType.Character, new Census() }
                                                                                        };
         #endregion
 
@@ -65,7 +65,7 @@ namespace HeadCounter.Armourer
 
         public void EnqueueGetItem(int itemId)
         {
-            var req = (_requesters[ReqeusterDataType.Item] as Itemiser);
+            var req = (_requesters[RequesterDataType.Item] as Itemiser);
             req.EnqueueGetItem(itemId);
         }
 
@@ -73,7 +73,7 @@ namespace HeadCounter.Armourer
 
         public void EnqueueGetCharacter(WowRegion region, string realm, string name)
         {
-            var req = (_requesters[ReqeusterDataType.Character] as Census);
+            var req = (_requesters[RequesterDataType.Character] as Census);
             req.EnqueueGetCharacter(new CharacterIdentity(region, realm, name));
         }
 
@@ -97,10 +97,10 @@ namespace HeadCounter.Armourer
                             var elem = req.RequestData(this);
                             if (elem != null)
                             {
-                                if(req.GetDataType() == ReqeusterDataType.Item)
+                                if(req.GetDataType() == RequesterDataType.Item)
                                 {
                                     RaiseItemDownloadEvent(elem);
-                                } else if (req.GetDataType() == ReqeusterDataType.Character)
+                                } else if (req.GetDataType() == RequesterDataType.Character)
                                 {
                                     RaiseCharacterDownloadEvent(elem);
                                 }

@@ -25,9 +25,9 @@ namespace HeadCounter.Armourer.Requesters
             }
         }
 
-        public override ReqeusterDataType GetDataType()
+        public override RequesterDataType GetDataType()
         {
-            return ReqeusterDataType.Character;
+            return RequesterDataType.Character;
         }
 
         public override bool HasWork()

@@ -24,9 +24,9 @@ namespace HeadCounter.Armourer.Requesters
             }
         }
 
-        public override ReqeusterDataType GetDataType()
+        public override RequesterDataType GetDataType()
         {
-            return ReqeusterDataType.Item;
+            return RequesterDataType.Item;
         }
 
         public override bool HasWork()

@@ -9,7 +9,7 @@ namespace HeadCounter.Armourer.Requesters
     public abstract class WebRequester
     {
         private const int MaxAttempts = 5;
-        public abstract ReqeusterDataType GetDataType();
+        public abstract RequesterDataType GetDataType();
         public abstract bool HasWork();
         public abstract XElement RequestData(BackgroundWorker worker);
 
@@ -41,29 +41,29 @@ namespace HeadCounter.Armourer.Requesters
         {
             var data = "";
             var webclient = CreateWebClient();
-            var goonboy = true;
-        	while(goonboy)
+            var keepTrying = true;
+        	while(keepTrying)
         	{
-	            for (var count = 0; goonboy && count < MaxAttempts; ++count)
+	            for (var count = 0; keepTrying && count < MaxAttempts; ++count)
 	            {
 	                try
 	                {
 	                    data = webclient.DownloadString(uri);
 	                    if (!string.IsNullOrEmpty(data))
 	                    {
-                            goonboy = false;
+                            keepTrying = false;
 	                    }
 	                }
 	                catch(Exception ex)
 	                {
 	                    if (IsFatalError(ex))
 	                    {
-	                        goonboy = false;
+	                        keepTrying = false;
 	                        break;
 	                    }
 	                }
 	            }
-	            goonboy = false;
+	            keepTrying = false;
 			}
             webclient.Dispose();
             return data;

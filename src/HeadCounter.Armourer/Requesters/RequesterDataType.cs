@@ -1,6 +1,6 @@
 namespace HeadCounter.Armourer.Requesters
 {
-    public enum ReqeusterDataType
+    public enum RequesterDataType
     {
         Item,
         Character
