@@ -125,10 +125,10 @@ namespace ZentaRen.HeadCounter.Data
             List<string> doomed = new List<string>();
 
             _guild.Raiders.ForEach((raider) => {
-                Raid event_found = _raidHistory.Raids.Where( raid=>raid.RaiderAttendedAnyChar( raider.Name ) ).FirstOrDefault();
+                Raid attendedRaid = _raidHistory.Raids.Where( raid=>raid.RaiderAttendedAnyChar( raider.Name ) ).FirstOrDefault();
 
                 // Check raider is still in raid history.  If they are not then remove them.
-                if ( event_found==null )
+                if ( attendedRaid==null )
                 {
                     doomed.Add( raider.Identity );
                 }

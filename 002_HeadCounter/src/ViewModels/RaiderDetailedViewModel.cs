@@ -213,11 +213,11 @@ namespace ZentaRen.HeadCounter.ViewModels
                 switch (Options.DefaultPeriod)
                 {
                     case Period.Short:
-                        return _raider.ShortPeriodRelativeLootPriorty;
+                        return _raider.ShortPeriodRelativeLootPriority;
                     case Period.Long:
-                        return _raider.LongPeriodRelativeLootPriorty;
+                        return _raider.LongPeriodRelativeLootPriority;
                     case Period.Lifetime:
-                        return _raider.LifetimeRelativeLootPriorty;
+                        return _raider.LifetimeRelativeLootPriority;
                     default:
                         return _raider.LifetimeLootRate;
                 }
@@ -329,7 +329,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         }
         public double? ShortPeriodRelativeLootPriority
         {
-            get { return _raider.ShortPeriodRelativeLootPriorty; }
+            get { return _raider.ShortPeriodRelativeLootPriority; }
         }
         public int LongPeriodLootCount
         {
@@ -378,7 +378,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         }
         public double? LongPeriodRelativeLootPriority
         {
-            get { return _raider.LongPeriodRelativeLootPriorty; }
+            get { return _raider.LongPeriodRelativeLootPriority; }
         }
         public int LifetimeLootCount
         {
@@ -427,7 +427,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         }
         public double? LifetimeRelativeLootPriority
         {
-            get { return _raider.LifetimeRelativeLootPriorty; }
+            get { return _raider.LifetimeRelativeLootPriority; }
         }
         public AttendanceLevel AttendanceLevel
         {

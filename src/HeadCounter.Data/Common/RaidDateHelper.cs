@@ -30,7 +30,6 @@ namespace ZentaRen.HeadCounter.Data.Common
 
         public static int GetWeekNumber(this System.DateTime dateTime)
         {
-            CultureInfo cultureInfo = CultureInfo.CurrentCulture;
             IRaidHistory history = ObjectFactory.GetInstance<IRaidHistory>();
 
             System.DateTime weekOne = history.WeekOneDate;

@@ -33,7 +33,7 @@ namespace ZentaRen.HeadCounter.Data.Models
             _options = options;
             _armouryService = armouryService;
 
-            if (File.Exists(@"xml/guild.xml"))
+            if (File.Exists(Constants.GuildFileName))
             {
                 Load();
             }
@@ -401,12 +401,12 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         private void Load()
         {
-            _guild = SerialisationHelper.Load<Guild>(@"xml/guild.xml");
+            _guild = SerialisationHelper.Load<Guild>(Constants.GuildFileName);
         }
 
         public void Save()
         {
-            SerialisationHelper.Save(@"xml/guild.xml", _guild);
+            SerialisationHelper.Save(Constants.GuildFileName, _guild);
         }
 
     }

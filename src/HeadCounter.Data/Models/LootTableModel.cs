@@ -27,7 +27,7 @@ namespace ZentaRen.HeadCounter.Data.Models
 			_options = options;
 			_armouryService = armouryService;
 
-			if ( File.Exists( "xml/loottable.xml" ) )
+			if ( File.Exists( Constants.LoottableFileName ) )
 			{
 				Load();
 			}
@@ -174,12 +174,12 @@ namespace ZentaRen.HeadCounter.Data.Models
 
 		private void Load()
 		{
-			_lootTable = SerialisationHelper.Load<LootTable>( "xml/loottable.xml" );
+			_lootTable = SerialisationHelper.Load<LootTable>( Constants.LoottableFileName );
 		}
 
 		public void Save()
 		{
-			SerialisationHelper.Save( "xml/loottable.xml", _lootTable );
+			SerialisationHelper.Save( Constants.LoottableFileName, _lootTable );
 		}
 
 		#endregion

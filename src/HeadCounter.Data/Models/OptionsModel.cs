@@ -15,7 +15,7 @@ namespace ZentaRen.HeadCounter.Data.Models
 
 		public OptionsModel()
 		{
-			if (File.Exists("xml/options.xml"))
+			if (File.Exists(Constants.OptionsFileName))
 			{
 				Load();
 			}
@@ -421,12 +421,12 @@ namespace ZentaRen.HeadCounter.Data.Models
 
 		private void Load()
 		{
-			_options = SerialisationHelper.Load<Options>("xml/options.xml");
+			_options = SerialisationHelper.Load<Options>(Constants.OptionsFileName);
 		}
 
 		public void Save()
 		{
-			SerialisationHelper.Save("xml/options.xml", _options);
+			SerialisationHelper.Save(Constants.OptionsFileName, _options);
 		}
 
 		#endregion

@@ -30,7 +30,7 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         public RaidHistoryModel()
         {
-            if (File.Exists(@"xml/raids.xml"))
+            if (File.Exists(Constants.RaidsFileName))
             {
                 Load();
             }
@@ -134,12 +134,12 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         private void Load()
         {
-            _raidHistory = SerialisationHelper.Load<RaidHistory>(@"xml/raids.xml");
+            _raidHistory = SerialisationHelper.Load<RaidHistory>(Constants.RaidsFileName);
         }
 
         public void Save()
         {
-            SerialisationHelper.Save(@"xml/raids.xml", _raidHistory);
+            SerialisationHelper.Save(Constants.RaidsFileName, _raidHistory);
         }
     }
 

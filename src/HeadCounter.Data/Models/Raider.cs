@@ -224,7 +224,7 @@ namespace ZentaRen.HeadCounter.Data.Models
                 lock (_sync)
                 {
                     return _gearItems == null ? null : (from g in _gearItems
-                                                        join l in (IEnumerable<LootItem>)LootTable.Items on g.ID equals l.ID
+                                                        join l in LootTable.Items on g.ID equals l.ID
                                                         select new { i = g, l = l })
                                              .Where(a => a.i.Equipped)
                                              .Select(a => a.l)
@@ -240,7 +240,7 @@ namespace ZentaRen.HeadCounter.Data.Models
                 lock (_sync)
                 {
                     return _gearItems == null ? null : (from g in _gearItems
-                                                        join l in (IEnumerable<LootItem>)LootTable.Items on g.ID equals l.ID
+                                                        join l in LootTable.Items on g.ID equals l.ID
                                                         select l)
                                              .ToList<LootItem>();
                 }
@@ -335,10 +335,8 @@ namespace ZentaRen.HeadCounter.Data.Models
 
         private void FindBestItem(LootSlot slot, GearItem latestGear)
         {
-            LootItem latestGearItem = latestGear == null ? null : LootTable[latestGear.ID];
-
             var thisSlot = (from g in GearItems
-                            join l in (IEnumerable<LootItem>)LootTable.Items on g.ID equals l.ID
+                            join l in LootTable.Items on g.ID equals l.ID
                             select new { g = g, l = l })
                             .Where(a => a.l.Slot == slot && !a.g.Offspec)
                             .Select(a => a.g);
@@ -407,7 +405,7 @@ namespace ZentaRen.HeadCounter.Data.Models
         private void UnequipAll(LootSlot slot)
         {
             var thisSlot = (from g in GearItems
-                            join l in (IEnumerable<LootItem>)LootTable.Items on g.ID equals l.ID
+                            join l in LootTable.Items on g.ID equals l.ID
                             select new { g = g, l = l })
                             .Where(a => a.l.Slot == slot)
                             .Select(a => a.g);
@@ -485,7 +483,7 @@ namespace ZentaRen.HeadCounter.Data.Models
         public double? LongPeriodLootPriority { get; set; }
         public double? LifetimeLootPriority { get; set; }
 
-        public double? ShortPeriodRelativeLootPriorty
+        public double? ShortPeriodRelativeLootPriority
         {
             get {
                 return
@@ -495,7 +493,7 @@ namespace ZentaRen.HeadCounter.Data.Models
             }
         }
 
-        public double? LongPeriodRelativeLootPriorty
+        public double? LongPeriodRelativeLootPriority
         {
             get
             {
@@ -506,7 +504,7 @@ namespace ZentaRen.HeadCounter.Data.Models
             }
         }
 
-        public double? LifetimeRelativeLootPriorty
+        public double? LifetimeRelativeLootPriority
         {
             get
             {
@@ -526,7 +524,6 @@ namespace ZentaRen.HeadCounter.Data.Models
 
                 for (int i = 0; i < stringBuilder.Length; i++)
                 {
-                    UnicodeCategory uc = CharUnicodeInfo.GetUnicodeCategory(stringBuilder[i]);
                     if (CharUnicodeInfo.GetUnicodeCategory(stringBuilder[i]) == UnicodeCategory.NonSpacingMark)
                     {
                         stringBuilder.Remove(i, 1);

@@ -342,11 +342,11 @@ namespace ZentaRen.HeadCounter.Data.Parsers
 
         private void CheckForOverride()
         {
-            var ovrrd = ObjectFactory.GetInstance<IOptions>().Overrides.FirstOrDefault(o => o.id == _item.ID);
-            if (ovrrd != null)
+            var lootOverride = ObjectFactory.GetInstance<IOptions>().Overrides.FirstOrDefault(o => o.id == _item.ID);
+            if (lootOverride != null)
             {
-                _item.Slot = ovrrd.Slot;
-                _item.iLevel = ovrrd.iLevel;
+                _item.Slot = lootOverride.Slot;
+                _item.iLevel = lootOverride.iLevel;
             }
         }
     }

@@ -24,7 +24,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
 
                 raiders.ForEach((r) =>
                 {
-                    writer.WriteLine("    [\"" + r.MainName + "\"] = { Class=\"" + r.Class + "\", Count=\"" + r.ShortPeriodLootCount + "\", Rate=\"" + r.ShortPeriodLootRate.ToString("F2") + "\", Priority=\"" + r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") + "\", Attendance=\"" + (r.ShortPeriodAttendance * 100).ToString("F2") + "\", AllAttendance=\"" + (r.ShortPeriodAllAttendance * 100).ToString("F2") + "\" },");
+                    writer.WriteLine("    [\"" + r.MainName + "\"] = { Class=\"" + r.Class + "\", Count=\"" + r.ShortPeriodLootCount + "\", Rate=\"" + r.ShortPeriodLootRate.ToString("F2") + "\", Priority=\"" + r.ShortPeriodRelativeLootPriority.Value.ToString("F2") + "\", Attendance=\"" + (r.ShortPeriodAttendance * 100).ToString("F2") + "\", AllAttendance=\"" + (r.ShortPeriodAllAttendance * 100).ToString("F2") + "\" },");
                 });
             
                 writer.WriteLine("};");

@@ -45,7 +45,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
                                      new XElement("td", r.ShortPeriodLootCount),
                                      new XElement("td", r.ShortPeriodLootValue.ToString("F2")),
                                      new XElement("td", r.ShortPeriodLootRate.ToString("F2")),
-                                     new XElement("td", r.ShortPeriodRelativeLootPriorty.HasValue ? r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") : "--"))));
+                                     new XElement("td", r.ShortPeriodRelativeLootPriority.HasValue ? r.ShortPeriodRelativeLootPriority.Value.ToString("F2") : "--"))));
             return content;
         }
 
@@ -65,7 +65,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
                                        new XElement("td", r.LongPeriodLootCount),
                                        new XElement("td", r.LongPeriodLootValue.ToString("F2")),
                                        new XElement("td", r.LongPeriodLootRate.ToString("F2")),
-                                       new XElement("td", r.LongPeriodRelativeLootPriorty.HasValue ? r.LongPeriodRelativeLootPriorty.Value.ToString("F2") : "--"))));
+                                       new XElement("td", r.LongPeriodRelativeLootPriority.HasValue ? r.LongPeriodRelativeLootPriority.Value.ToString("F2") : "--"))));
             return content;
         }
 
@@ -85,7 +85,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
                                      new XElement("td", r.ShortPeriodLootCount),
                                      new XElement("td", r.ShortPeriodLootValue.ToString("F2")),
                                      new XElement("td", r.ShortPeriodLootRate.ToString("F2")),
-                                     new XElement("td", r.ShortPeriodRelativeLootPriorty.HasValue ? r.ShortPeriodRelativeLootPriorty.Value.ToString("F2") : "--"))));
+                                     new XElement("td", r.ShortPeriodRelativeLootPriority.HasValue ? r.ShortPeriodRelativeLootPriority.Value.ToString("F2") : "--"))));
             return content;
         }
 
