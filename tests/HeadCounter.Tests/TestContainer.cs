@@ -24,7 +24,7 @@ using ZentaRen.HeadCounter.Services.Publishers;
 
 namespace HeadCounter.Tests
 {
-    // The non-WPF registrations of 002_HeadCounter's HeadCounterRegistry.
+    // The non-WPF registrations of the program's HeadCounterRegistry.
     public class TestRegistry : Registry
     {
         public TestRegistry()
