@@ -36,7 +36,7 @@ namespace ZentaRen.HeadCounter.Services
                                                    r.ExtraAttendees.Contains(raider.Identity)).Count();
 
             if (attendedRaids == 0) return 0;
-            return (double)attendedRaids / (double)totalRaids;
+            return (double)attendedRaids / totalRaids;
         }
     }
 }

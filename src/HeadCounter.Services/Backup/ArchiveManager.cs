@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ZentaRen.HeadCounter.Data;
 using ZentaRen.HeadCounter.Data.Common;
 
 namespace ZentaRen.HeadCounter.Services.Backup
@@ -12,8 +13,8 @@ namespace ZentaRen.HeadCounter.Services.Backup
 
         public ArchiveManager()
         {
-            if (!Directory.Exists("backups/"))
-                Directory.CreateDirectory("backups/");
+            if (!Directory.Exists(Constants.BackupDirectory))
+                Directory.CreateDirectory(Constants.BackupDirectory);
         }
 
         public String GenerateName()

@@ -19,42 +19,42 @@ namespace ZentaRen.HeadCounter.Services.Calculators
         private int _longPeriodLooterCount;
         private int _lifetimeLooterCount;
 
-        private LootMetric _shortMean;
-        public double ShortPeriodLootCountMean { get { return _shortMean.LootCount / _raiderCount; } }
-        public double ShortPeriodLootValueMean { get { return _shortMean.LootValue / _raiderCount; } }
-        public double ShortPeriodLootRateMean { get { return _shortMean.LootRate / _raiderCount; } }
-        public double ShortPeriodWeightedLootRateMean { get { return _shortMean.WeightedLootRate / _raiderCount; } }
+        private LootMetric _shortTotals;
+        public double ShortPeriodLootCountMean { get { return _shortTotals.LootCount / _raiderCount; } }
+        public double ShortPeriodLootValueMean { get { return _shortTotals.LootValue / _raiderCount; } }
+        public double ShortPeriodLootRateMean { get { return _shortTotals.LootRate / _raiderCount; } }
+        public double ShortPeriodWeightedLootRateMean { get { return _shortTotals.WeightedLootRate / _raiderCount; } }
         public double? ShortPeriodLootPriorityMean { get; private set; }
 
-        private LootMetric _longMean;
+        private LootMetric _longTotals;
 
         public double LongPeriodLootCountMean
         {
-            get { return _longMean.LootCount / _raiderCount; }
+            get { return _longTotals.LootCount / _raiderCount; }
         }
 
         public double LongPeriodLootValueMean
         {
-            get { return _longMean.LootValue / _raiderCount; }
+            get { return _longTotals.LootValue / _raiderCount; }
         }
 
         public double LongPeriodLootRateMean
         {
-            get { return _longMean.LootRate / _raiderCount; }
+            get { return _longTotals.LootRate / _raiderCount; }
         }
 
         public double LongPeriodWeightedLootRateMean
         {
-            get { return _longMean.WeightedLootRate / _raiderCount; }
+            get { return _longTotals.WeightedLootRate / _raiderCount; }
         }
 
         public double? LongPeriodLootPriorityMean { get; private set; }
 
-        private LootMetric _lifetimeMean;
-        public double LifetimeLootCountMean { get { return _lifetimeMean.LootCount / _raiderCount; } }
-        public double LifetimeLootValueMean { get { return _lifetimeMean.LootValue / _raiderCount; } }
-        public double LifetimeLootRateMean { get { return _lifetimeMean.LootRate / _raiderCount; } }
-        public double LifetimeWeightedLootRateMean { get { return _lifetimeMean.WeightedLootRate / _raiderCount; } }
+        private LootMetric _lifetimeTotals;
+        public double LifetimeLootCountMean { get { return _lifetimeTotals.LootCount / _raiderCount; } }
+        public double LifetimeLootValueMean { get { return _lifetimeTotals.LootValue / _raiderCount; } }
+        public double LifetimeLootRateMean { get { return _lifetimeTotals.LootRate / _raiderCount; } }
+        public double LifetimeWeightedLootRateMean { get { return _lifetimeTotals.WeightedLootRate / _raiderCount; } }
         public double? LifetimeLootPriorityMean { get; private set; }
 
         public LootMetricCalculator(int shortPeriod, int longPeriod)
@@ -71,20 +71,20 @@ namespace ZentaRen.HeadCounter.Services.Calculators
             _longPeriodLooterCount = 0;
             _lifetimeLooterCount = 0;
 
-            _shortMean.LootCount = 0;
-            _shortMean.LootRate = 0;
-            _shortMean.LootValue = 0;
-            _shortMean.WeightedLootRate = 0;
+            _shortTotals.LootCount = 0;
+            _shortTotals.LootRate = 0;
+            _shortTotals.LootValue = 0;
+            _shortTotals.WeightedLootRate = 0;
 
-            _longMean.LootCount = 0;
-            _longMean.LootRate = 0;
-            _longMean.LootValue = 0;
-            _longMean.WeightedLootRate = 0;
+            _longTotals.LootCount = 0;
+            _longTotals.LootRate = 0;
+            _longTotals.LootValue = 0;
+            _longTotals.WeightedLootRate = 0;
 
-            _lifetimeMean.LootCount = 0;
-            _lifetimeMean.LootRate = 0;
-            _lifetimeMean.LootValue = 0;
-            _lifetimeMean.WeightedLootRate = 0;
+            _lifetimeTotals.LootCount = 0;
+            _lifetimeTotals.LootRate = 0;
+            _lifetimeTotals.LootValue = 0;
+            _lifetimeTotals.WeightedLootRate = 0;
         }
 
         protected override void Process(Raider raider)
@@ -134,10 +134,10 @@ namespace ZentaRen.HeadCounter.Services.Calculators
                 raider.ShortPeriodLootPriority = null;
             }
 
-            _shortMean.LootCount += raider.ShortPeriodLootCount;
-            _shortMean.LootRate += raider.ShortPeriodLootRate;
-            _shortMean.LootValue += raider.ShortPeriodLootValue;
-            _shortMean.WeightedLootRate += raider.ShortPeriodWeightedLootRate;
+            _shortTotals.LootCount += raider.ShortPeriodLootCount;
+            _shortTotals.LootRate += raider.ShortPeriodLootRate;
+            _shortTotals.LootValue += raider.ShortPeriodLootValue;
+            _shortTotals.WeightedLootRate += raider.ShortPeriodWeightedLootRate;
         }
 
         private void CalculateLongLootMetric(Raider raider)
@@ -159,10 +159,10 @@ namespace ZentaRen.HeadCounter.Services.Calculators
                 raider.LongPeriodLootPriority = null;
             }
 
-            _longMean.LootCount += raider.LongPeriodLootCount;
-            _longMean.LootRate += raider.LongPeriodLootRate;
-            _longMean.LootValue += raider.LongPeriodLootValue;
-            _longMean.WeightedLootRate += raider.LongPeriodWeightedLootRate;
+            _longTotals.LootCount += raider.LongPeriodLootCount;
+            _longTotals.LootRate += raider.LongPeriodLootRate;
+            _longTotals.LootValue += raider.LongPeriodLootValue;
+            _longTotals.WeightedLootRate += raider.LongPeriodWeightedLootRate;
         }
 
         private void CalculateLifetimeLootMetric(Raider raider)
@@ -184,10 +184,10 @@ namespace ZentaRen.HeadCounter.Services.Calculators
                 raider.LifetimeLootPriority = null;
             }
 
-            _lifetimeMean.LootCount += raider.LifetimeLootCount;
-            _lifetimeMean.LootRate += raider.LifetimeLootRate;
-            _lifetimeMean.LootValue += raider.LifetimeLootValue;
-            _lifetimeMean.WeightedLootRate += raider.LifetimeWeightedLootRate;
+            _lifetimeTotals.LootCount += raider.LifetimeLootCount;
+            _lifetimeTotals.LootRate += raider.LifetimeLootRate;
+            _lifetimeTotals.LootValue += raider.LifetimeLootValue;
+            _lifetimeTotals.WeightedLootRate += raider.LifetimeWeightedLootRate;
         }
 
         private LootMetric CalculateLootMetrics(Raider raider, IEnumerable<Raid> raidingPeriod)

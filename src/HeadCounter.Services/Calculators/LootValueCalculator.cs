@@ -43,14 +43,14 @@ namespace ZentaRen.HeadCounter.Services.Calculators
 
 
 
-        private static bool ModifedWeightsInitialised()
+        private static bool ModifiedWeightsInitialised()
         {
             return HunterSlotWeights != null;
         }
 
         private static void InitialiseModifiedWeights()
         {
-            if (ModifedWeightsInitialised())
+            if (ModifiedWeightsInitialised())
                 return;
             HunterSlotWeights = new Dictionary<LootSlot, double>();
             SlotWeights.ForEach(kvp => HunterSlotWeights.Add(kvp.Key, kvp.Value));

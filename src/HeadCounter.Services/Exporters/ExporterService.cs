@@ -16,19 +16,19 @@ namespace ZentaRen.HeadCounter.Services.Exporters
         {
             var export = new LuaExport();
             export.Export();
-            OnDataProcessed();
+            OnExported();
         }
 
         void ExportHtml()
         {
             var export = new HtmlExport();
             export.Export();
-            OnDataProcessed();
+            OnExported();
         }
 
         public event Action Exported;
         
-        void OnDataProcessed()
+        void OnExported()
         {
             if (Exported != null)
             {

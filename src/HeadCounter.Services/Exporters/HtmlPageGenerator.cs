@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
+using ZentaRen.HeadCounter.Data;
 using ZentaRen.HeadCounter.Data.Common;
 using ZentaRen.HeadCounter.Data.Interfaces;
 using StructureMap;
@@ -38,7 +39,7 @@ namespace ZentaRen.HeadCounter.Services.Exporters
 
         private void MakePageFromInjectableContent(String filename, Dictionary<String, String> injectableContent)
         {
-            var fileLocation = "html/" + filename;
+            var fileLocation = Constants.HtmlDirectory + filename;
             if (File.Exists(fileLocation))
                 File.Delete(fileLocation);
 

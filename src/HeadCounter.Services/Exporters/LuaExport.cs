@@ -13,12 +13,12 @@ namespace ZentaRen.HeadCounter.Services.Exporters
 
         public void Export()
         {
-            var ubsFolder = UserOptions.HeadCounterPath;
-            if (!Directory.Exists(ubsFolder))
-                throw new FileNotFoundException("Cannot find HeadCounter Add On path at "+ubsFolder);
+            var addOnFolder = UserOptions.HeadCounterPath;
+            if (!Directory.Exists(addOnFolder))
+                throw new FileNotFoundException("Cannot find HeadCounter Add On path at "+addOnFolder);
 
             var raiders = Guild.ActiveRaidersByMain.Select(r => r);
-            using (StreamWriter writer = new StreamWriter(Path.Combine(ubsFolder, "hcrData.lua")))
+            using (StreamWriter writer = new StreamWriter(Path.Combine(addOnFolder, "hcrData.lua")))
             {
                 writer.WriteLine("hcr = {");
 

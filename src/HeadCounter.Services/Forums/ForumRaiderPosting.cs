@@ -173,7 +173,6 @@ namespace ZentaRen.HeadCounter.Services.Forums
 						orderby r.Date descending
 						select r;
 
-			bool b = Options.UseBasicMode;
 			raids.ForEach(r =>
 				{
 					var raw = new

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using ZentaRen.HeadCounter.Data;
 using ZentaRen.HeadCounter.Data.Interfaces;
 using ZentaRen.Utilities;
 using StructureMap;
@@ -32,26 +33,24 @@ namespace ZentaRen.HeadCounter.Services.Publishers
 		{
 			ReportProgress(0, new[] { "Connecting to website " + UserOptions.FTPDomain, "" });
 			var ftpClient = new SimpleFTPClient(UserOptions.FTPDomain, new System.Net.NetworkCredential(UserOptions.FTPUserName, UserOptions.FTPPassword));
-			var websiteFiles = Directory.GetFiles("html/");
+			var websiteFiles = Directory.GetFiles(Constants.HtmlDirectory);
 			var uploadLocation = new Uri("ftp://" + ftpClient.HostId + UserOptions.FTPPath);
-			var pusleBox = 100.0/websiteFiles.Count();
+			var progressStep = 100.0/websiteFiles.Count();
 			double progressPercent = 0;
-			var itemsUploaded = 0;
 
 
 			foreach (var websiteFile in websiteFiles)
 			{
 				var localFileName = Path.GetFileName(websiteFile);
-				progressPercent += pusleBox;
+				progressPercent += progressStep;
 				ReportProgress((int)progressPercent, new[] { "Connected to " + ftpClient.HostId, "Uploading " + localFileName });
-				itemsUploaded++;
 				ftpClient.UploadFile(websiteFile, uploadLocation);
 			}
 
 			ReportProgress(98, new[] { "Connected to " + ftpClient.HostId, "Uploading Data backup" });
-			if (File.Exists("xml/headcounter-data.zip"))
+			if (File.Exists(Constants.MainArchivePathName))
 			{
-				ftpClient.UploadFile("xml/headcounter-data.zip", uploadLocation);
+				ftpClient.UploadFile(Constants.MainArchivePathName, uploadLocation);
 			}
 			ReportProgress(100, new[] { "Upload Complete", "" });
 		}
