@@ -34,8 +34,8 @@ namespace ZentaRen.HeadCounter
 
         private void EnsureDirectoriesExist()
         {
-            if (!Directory.Exists(@"xml/"))
-                Directory.CreateDirectory(@"xml/");
+            if (!Directory.Exists(Constants.XmlDirectory))
+                Directory.CreateDirectory(Constants.XmlDirectory);
             if (!Directory.Exists(Constants.HtmlDirectory))
                 Directory.CreateDirectory(Constants.HtmlDirectory);
         }
@@ -62,10 +62,10 @@ namespace ZentaRen.HeadCounter
         {
             var backupService = ObjectFactory.GetInstance<IBackupService>();
 
-            backupService.ArchiveLocation = @"xml/";
-            backupService.DataLocation = @"xml/";
+            backupService.ArchiveLocation = Constants.XmlDirectory;
+            backupService.DataLocation = Constants.XmlDirectory;
             backupService.DataWildcard = @"/*.xml";
-            backupService.ArchiveName = "headcounter-data.zip";
+            backupService.ArchiveName = Constants.MainArchiveName;
 
             backupService.Backup();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ZentaRen.HeadCounter.Data;
 using ZentaRen.HeadCounter.ViewModels;
 using ZentaRen.HeadCounter.Data.Interfaces;
 using StructureMap;
@@ -40,8 +41,8 @@ namespace ZentaRen.HeadCounter.Services
         private void Backup()
         {
             IBackupService backup = ObjectFactory.GetInstance<IBackupService>();
-            backup.ArchiveLocation = "backups/";
-            backup.DataLocation = "xml/";
+            backup.ArchiveLocation = Constants.BackupDirectory;
+            backup.DataLocation = Constants.XmlDirectory;
             backup.DataWildcard = "/*.xml";
             backup.Backup();
         }
@@ -101,10 +102,10 @@ namespace ZentaRen.HeadCounter.Services
 
         private void AddNewRaidersToGuild(IEnumerable<HeadCountRaiderViewModel> newRaiders)
         {
-            bool firstDeposit = Guild.NumberOfRaiders == 0;
+            bool guildIsEmpty = Guild.NumberOfRaiders == 0;
             foreach (var newRaider in newRaiders)
             {
-                if(!firstDeposit)
+                if(!guildIsEmpty)
                 {
                     NewRaiderQueryDialog dialog = new NewRaiderQueryDialog(newRaider.Name, newRaider.Class, newRaider.Race, _headCountRaid.RaidDate);
                     bool? chosen = dialog.ShowDialog();

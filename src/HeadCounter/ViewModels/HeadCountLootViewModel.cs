@@ -112,11 +112,11 @@ namespace ZentaRen.HeadCounter.ViewModels
             }
         }
 
-        public bool IsHeroic(bool TwentyFiveManRaid)
+        public bool IsHeroic(bool twentyFiveManRaid)
         {
             if (IsKnown)
             {
-                if (TwentyFiveManRaid)
+                if (twentyFiveManRaid)
                 {
                     return (_item.iLevel >= 258);
                 }

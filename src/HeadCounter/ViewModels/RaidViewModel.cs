@@ -243,7 +243,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         #region Commands
 
         DelegateCommand<string> _alterOutcomeCommand;
-        public ICommand AlterOutomeCommand
+        public ICommand AlterOutcomeCommand
         {
             get
             {
@@ -274,13 +274,13 @@ namespace ZentaRen.HeadCounter.ViewModels
             {
                 var primary = _loot.Count;
                 var unassigned = _unassignedLoot.Count;
-                var banked = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Disenchanted);
+                var disenchanted = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Disenchanted);
                 var offspec = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Offspec);
-                var other = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Banked);
+                var banked = _unassignedLoot.Count(loot => loot.Outcome == LootOutcome.Banked);
 
-                string message = string.Format("Total = {0}, Won = {1}, D/E = {2}", primary + unassigned, primary, banked);
+                string message = string.Format("Total = {0}, Won = {1}, D/E = {2}", primary + unassigned, primary, disenchanted);
                 if (offspec > 0) message += string.Format(", Offspec={0}", offspec);
-                if (other > 0) message += string.Format(", Banked={0}", other);
+                if (banked > 0) message += string.Format(", Banked={0}", banked);
 
                 return message;
             }

@@ -524,16 +524,16 @@ namespace ZentaRen.HeadCounter.ViewModels
 
         #region Raider Gear
 
-        private ICommand _downloadArmouryData;
+        private ICommand _downloadArmouryDataCommand;
         public ICommand DownloadArmouryDataCommand
         {
             get
             {
-                if (_downloadArmouryData == null)
+                if (_downloadArmouryDataCommand == null)
                 {
-                    _downloadArmouryData = new DelegateCommand(DownloadArmouryData);
+                    _downloadArmouryDataCommand = new DelegateCommand(DownloadArmouryData);
                 }
-                return _downloadArmouryData;
+                return _downloadArmouryDataCommand;
             }
         }
         private void DownloadArmouryData()

@@ -166,9 +166,7 @@ namespace ZentaRen.HeadCounter.ViewModels
         {
             if (MessageBox.Show("Do you really want to download all raiders from the armoury?", "Confirm Download", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
-                var options = Options;
-
-                Guild.ActiveRaidersByMain.ForEach(r => ArmouryService.EnqueueGetCharacter(options.Region, options.Realm, r.Name));
+                Guild.ActiveRaidersByMain.ForEach(r => ArmouryService.EnqueueGetCharacter(Options.Region, Options.Realm, r.Name));
                 ArmouryService.RunArmouryServiceAsync();
             }
         }

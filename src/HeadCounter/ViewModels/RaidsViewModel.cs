@@ -32,11 +32,11 @@ namespace ZentaRen.HeadCounter.ViewModels
             set { _selectedRaid = value; }
         }
         
-        private ListCollectionView _raids_view;
+        private ListCollectionView _raidsView;
         public ListCollectionView Raids
         {
-            get { return _raids_view; }
-            private set { _raids_view = value; }
+            get { return _raidsView; }
+            private set { _raidsView = value; }
         }
 
         public RaidsViewModel()

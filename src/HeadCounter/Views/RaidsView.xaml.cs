@@ -59,7 +59,7 @@ namespace ZentaRen.HeadCounter.Views
         {
             if (ViewModel.SelectedRaid != null)
             {
-                ViewModel.SelectedRaid.AlterOutomeCommand.Execute(((FrameworkElement)sender).Tag);
+                ViewModel.SelectedRaid.AlterOutcomeCommand.Execute(((FrameworkElement)sender).Tag);
             }
         }
 
