@@ -90,11 +90,11 @@ namespace ZentaRen.HeadCounter.Services.Calculators
             var weights = GetSlotWeights(raider);
             int iLevel = item.iLevel;
             LootSlot slot = item.Slot;
-            var ov = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
-            if (ov != null)
+            var lootOverride = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
+            if (lootOverride != null)
             {
-                iLevel = ov.iLevel;
-                slot = ov.Slot;
+                iLevel = lootOverride.iLevel;
+                slot = lootOverride.Slot;
             }
             double itemLevel = iLevel - Options.iLevelBase;
             double levelValue = itemLevel / Options.iLevelTierDifference;
@@ -106,11 +106,11 @@ namespace ZentaRen.HeadCounter.Services.Calculators
         {
             int iLevel = item.iLevel;
             LootSlot slot = item.Slot;
-            var ov = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
-            if(ov != null)
+            var lootOverride = Options.Overrides.FirstOrDefault(o => o.id == item.ID);
+            if(lootOverride != null)
             {
-                iLevel = ov.iLevel;
-                slot = ov.Slot;
+                iLevel = lootOverride.iLevel;
+                slot = lootOverride.Slot;
             }
             double itemLevel = iLevel - Options.iLevelBase;
             double levelValue = itemLevel / Options.iLevelTierDifference;
